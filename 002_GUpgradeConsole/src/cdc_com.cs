@@ -135,7 +135,7 @@ namespace G_Upgrade_Console
         /// second check is needed. If nothing matches, it returns the literal "no found", which the
         /// constructor tests for.
         /// </summary>
-        private string Find(string vid,string pid)
+        protected virtual string Find(string vid,string pid)
         {
             List<string> names = ComPortNames(vid, pid);//获取指定VID_PID打头的com口号
 
