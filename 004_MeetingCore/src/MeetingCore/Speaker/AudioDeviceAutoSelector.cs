@@ -166,6 +166,15 @@ public static partial class AudioDeviceAutoSelector
     #region Windows audio policy interop
 
     /// <summary>
+    /// The Windows audio policy COM class (CPolicyConfigClient), used through IPolicyConfig.
+    /// </summary>
+    [ComImport]
+    [Guid("870af99c-171d-4f9e-af0d-e63df40c2bc9")]
+    private class PolicyConfigClient
+    {
+    }
+
+    /// <summary>
     /// COM binds these methods by declaration order. Only SetDefaultEndpoint is called, but the
     /// members before it must stay in this order to keep it in its slot.
     /// </summary>
