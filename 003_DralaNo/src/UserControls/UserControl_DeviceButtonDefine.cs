@@ -767,7 +767,7 @@ namespace DralaNo.UserControls
         {
             int w = Width;
             int h = Height;
-            float scale = DeviceDpi / 96f; // 計算縮放比例，供動態計算座標與尺寸
+            float scale; using (var g = CreateGraphics()) scale = g.DpiX / 96f; // 計算縮放比例，供動態計算座標與尺寸
 
             // Sizes follow the control's DPI. At 144 DPI the scale is 1.5, so cards are 375×667
             // with a 45 px gap, giving totalW = 795.
