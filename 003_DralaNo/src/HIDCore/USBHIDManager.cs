@@ -16,7 +16,12 @@ public static class USBHIDManager
     public static event Action<string>? DeviceDataReceived_Notification;
 
     // 供測試替換的可注入式裝置清單（預設為真實系統行為）
-    public static DeviceList Devices = DeviceList.Local;
+    private static DeviceList? _devices;
+    public static DeviceList Devices
+    {
+        get => _devices ??= DeviceList.Local;
+        set => _devices = value;
+    }
 
     private static readonly object _lock = new();
     private static DeviceList? _watchedList;
