@@ -2,7 +2,8 @@
 // HID device, VID 0x27C0 / PID 0x0859, usage page 0xFF0A / usage 0x00FF), as a HidSharp device in
 // a HidSharp DeviceList of its own. It answers every request of the frame the program speaks
 // ([0] report id, [1] command, [2] count, data; a reply is the request + 0x80) and keeps the button
-// definitions written to it.
+// definitions written to it. It also sends reports of its own (SendReport) to the host while the
+// host has it open.
 using System.Collections.Concurrent;
 using System.Text;
 using HidSharp;
@@ -29,6 +30,8 @@ public class StubHidDevice : HidDevice
     };
     /// <summary>Every request frame received, for inspection.</summary>
     public ConcurrentQueue<byte[]> Requests { get; } = new();
+    /// <summary>The streams the host has open on the device now.</summary>
+    internal List<StubHidStream> OpenStreams { get; } = new();
 
     public override string DevicePath => "stub://dralano-hid";
     public override int VendorID => 0x27C0;
@@ -61,6 +64,18 @@ public class StubHidDevice : HidDevice
     };
 
     protected override DeviceStream OpenDeviceDirectly(OpenConfiguration openConfig) => new StubHidStream(this);
+
+    /// <summary>
+    /// Sends a frame of the device's own (a button event, a mute change) as an input report to
+    /// every stream the host has open. False when the host has none open, and nothing is sent.
+    /// </summary>
+    public bool SendReport(byte[] frame)
+    {
+        StubHidStream[] streams;
+        lock (OpenStreams) streams = OpenStreams.ToArray();
+        foreach (var stream in streams) stream.Deliver(frame);
+        return streams.Length > 0;
+    }
 
     /// <summary>The reply frame to one request frame.</summary>
     public byte[] Answer(byte[] request)
@@ -107,7 +122,11 @@ public class StubHidStream : HidStream
     private readonly BlockingCollection<byte[]> _input = new();
     private readonly CancellationTokenSource _closed = new();
 
-    public StubHidStream(StubHidDevice device) : base(device) => _device = device;
+    public StubHidStream(StubHidDevice device) : base(device)
+    {
+        _device = device;
+        lock (device.OpenStreams) device.OpenStreams.Add(this);
+    }
 
     public override int ReadTimeout { get; set; } = Timeout.Infinite;
     public override int WriteTimeout { get; set; } = 3000;
@@ -134,9 +153,14 @@ public class StubHidStream : HidStream
         byte[] request = new byte[count];
         Array.Copy(buffer, offset, request, 0, count);
         _device.Requests.Enqueue(request);
-        byte[] reply = _device.Answer(request);
+        Deliver(_device.Answer(request));
+    }
+
+    /// <summary>Queues one frame, zero-padded to the report length, for the host's next read.</summary>
+    internal void Deliver(byte[] frame)
+    {
         byte[] report = new byte[StubHidDevice.ReportLength];
-        Array.Copy(reply, report, reply.Length);
+        Array.Copy(frame, report, frame.Length);
         _input.Add(report);
     }
 
@@ -145,6 +169,7 @@ public class StubHidStream : HidStream
 
     protected override void Dispose(bool disposing)
     {
+        lock (_device.OpenStreams) _device.OpenStreams.Remove(this);
         _closed.Cancel();
         base.Dispose(disposing);
     }

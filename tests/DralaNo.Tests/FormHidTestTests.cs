@@ -123,6 +123,17 @@ public class FormHidTestTests
         Assert.Equal("", Raw(form));
         Assert.Equal("", Parsed(form));
     }
+
+    [Fact]
+    public void A_button_event_the_device_sends_is_logged_as_Interrupt_RX_with_its_meaning()
+    {
+        using var rig = new Rig();
+        var form = Connected(rig);
+        Assert.True(rig.Device.SendReport(new byte[] { 0x01, 0xE0, 0x02, 0x01, 0x02 }));
+        Assert.True(Pump(() => Parsed(form).Contains("Control 1 LongPressed")));
+        Assert.Contains("[Interrupt RX]\n01 E0 02 01 02", Raw(form).Replace("\r\n", "\n"));
+        Assert.DoesNotContain("[RX]", Raw(form));
+    }
 }
 
 public class FrameRuleTests
