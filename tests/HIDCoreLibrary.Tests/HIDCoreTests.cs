@@ -32,6 +32,14 @@ public class CommandFrameTests
         byte[] get = new GetDockIoTConfigureCmd(DockIoTCfg.WIFISSID, 0x0102, 0x01).ToByteArray();
         Assert.Equal(0x01, get[5]);
         Assert.Equal(new byte[] { (byte)DockIoTCfg.WIFISSID, 0x00, 0x00, 0x02, 0x01 }, get.Skip(6).Take(5));
+
+        // The byte array alone sizes the payload: "hé" is 3 UTF-8 bytes, and the string may be left out.
+        byte[] url = new SetDockIoTConfigureCmd(DockIoTCfg.ProvisionURL_Base, "hé", Encoding.UTF8.GetBytes("hé"), ProvisionURLType.Provision).ToByteArray();
+        Assert.Equal(9, url[1]);
+        Assert.Equal(new byte[] { (byte)DockIoTCfg.ProvisionURL_Base, 1, 3, 0, 0, 0, (byte)'h', 0xC3, 0xA9 }, url.Skip(6).Take(9));
+        byte[] type = new SetDockIoTConfigureCmd(DockIoTCfg.ConnectionType, null, new byte[] { 1 }).ToByteArray();
+        Assert.Equal(new byte[] { 2, (byte)DockIoTCfg.ConnectionType, 1 }, type.Skip(1).Take(1).Concat(type.Skip(6).Take(2)));
+        Assert.Equal(3, new SetDockIoTConfigureCmd(DockIoTCfg.ProvisionFlowCtrl, "", new byte[] { 0, 0 }).ToByteArray()[1]);
     }
 
     [Fact]
@@ -72,6 +80,7 @@ public class ReplyParserTests
         Assert.Equal("AA:BB:CC:DD:EE:FF", mac.MACAddr);
 
         Assert.IsType<NoDataForTest>(HIDParser.ParseHIDResponseData(Frame(0, 0x07, 0x07)));
+        Assert.IsType<GetPortConnectedInforEvevt>(HIDParser.ParseHIDResponseData(Frame(0, 0x0E, 0x84, 1, (byte)ConnectedDeviceType.PD)));
     }
 
     [Fact]
@@ -88,6 +97,7 @@ public class ReplyParserTests
             Frame(0, 0x0E, 0x86, (byte)DockIoTCfg.WIFISSID, 8, 0, 5, 0, 0x46, 0x47, 0x48)));
         Assert.True(last.Finish);
         Assert.Equal(8, last.DataOffset);
+        Assert.Equal(DockIoTCfg.WIFISSID, last.dockIoTCfg);
 
         // Shorter than the fragment header: failure, no data.
         var shortReply = Assert.IsType<GetDockIoTConfigureEvevt>(HIDParser.ParseHIDResponseData(
@@ -120,6 +130,11 @@ public class ReplyParserTests
         var dp = Assert.IsType<GetDockAttributeEvent>(HIDParser.ParseHIDResponseData(
             Frame(0, 0x0E, 0x81, 0x01, 0x04, (byte)PortType.DisplayPort, 0x14, 0x2C, 0x01)));
         Assert.Equal(300, dp.DPHubAttributes[0].MaxFrequency);
+
+        // A port type without its own parser keeps the raw attribute.
+        var jack = Assert.IsType<GetDockAttributeEvent>(HIDParser.ParseHIDResponseData(
+            Frame(0, 0x0E, 0x81, 0x01, 0x05, (byte)PortType.AudioJack, (byte)'A')));
+        Assert.Equal("\u0001\u0005\u0007A", jack.Attribute);
 
         Assert.Contains("Type=LAN (Wi-Fi)", HIDParser.ParsePortAttribute(new byte[] { 1, 2, 10, 0 }));
         Assert.Contains("Type=Audio Jack", HIDParser.ParsePortAttribute(new byte[] { 1, 2, (byte)PortType.AudioJack, 0 }));

@@ -175,6 +175,7 @@ public struct SetDeviceNameCmd : IHIDCommand
 
     public SetDeviceNameCmd(byte[]? DeviceName = null)
     {
+        DeviceName ??= new byte[0]; // Omitted: an empty name
         // The length prefix is a single byte. A 300-byte name would be announced as 44 (300 &
         // 0xFF) while all 300 bytes are still copied.
         byte byte0 = (byte)DeviceName.Length;  // Byte[0]: Number of bytes
@@ -410,7 +411,7 @@ public struct SetDockIoTConfigureCmd : IHIDCommand
         switch (cfgType)
         {
             case DockIoTCfg.ConnectionType:
-                payload = new byte[1 + optionalData.Length];
+                payload = new byte[1 + optionalData_Byte.Length];
                 payload[0] = (byte)cfgType;
                 Array.Copy(optionalData_Byte, 0, payload, 1, optionalData_Byte.Length);
                 break;
@@ -463,18 +464,18 @@ public struct SetDockIoTConfigureCmd : IHIDCommand
 
                 // Same layout as the buffer types, with an extra URL-type byte inserted after the
                 // config type, so the data starts at index 6.
-                payload = new byte[1 + 1 + 2 + 2 + optionalData.Length];                
+                payload = new byte[1 + 1 + 2 + 2 + optionalData_Byte.Length];                
                 payload[0] = (byte)cfgType;
                 payload[1] = (byte)provisionURLType;
-                payload[2] = (byte)(optionalData.Length & 0xFF);        // Buffer size Low Byte
-                payload[3] = (byte)(optionalData.Length >> 8);          // Buffer size High Byte
+                payload[2] = (byte)(optionalData_Byte.Length & 0xFF);        // Buffer size Low Byte
+                payload[3] = (byte)(optionalData_Byte.Length >> 8);          // Buffer size High Byte
                 payload[4] = 0x00;
                 payload[5] = 0x00;
                 Array.Copy(optionalData_Byte, 0, payload, 6, optionalData_Byte.Length);
                 
                 break;
             case DockIoTCfg.ProvisionFlowCtrl:
-                payload = new byte[1 + optionalData.Length];  // Optional Data: Reserved  
+                payload = new byte[1 + optionalData_Byte.Length];  // Optional Data: Reserved  
                 payload[0] = (byte)cfgType;
                 Array.Copy(optionalData_Byte, 0, payload, 1, optionalData_Byte.Length);
                 break;

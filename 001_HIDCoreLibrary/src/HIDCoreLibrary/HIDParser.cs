@@ -214,9 +214,9 @@ namespace HIDCoreLibrary
                                         if (_offset == 0)
                                         {
                                             parsed_iot_data = new GetDockIoTConfigureEvevt();
-                                            parsed_iot_data.dockIoTCfg = _iotca;
                                             parsed_iot_data.Finish = false;
                                         }
+                                        parsed_iot_data.dockIoTCfg = _iotca;
                                         parsed_iot_data.DataOffset = _offset + _Last_size;
                                         parsed_iot_data.Result = eventData.Status;
                                         parsed_iot_data.Payload_Data = Get_PayloadData(eventData.Payload, _payload_ca_header_size, _Last_size);
@@ -261,9 +261,9 @@ namespace HIDCoreLibrary
                                         if (_offset == 0)
                                         {
                                             parsed_iot_data = new GetDockIoTConfigureEvevt();
-                                            parsed_iot_data.dockIoTCfg = _iotca;
                                             parsed_iot_data.Finish = false;
                                         }
+                                        parsed_iot_data.dockIoTCfg = _iotca;
                                         parsed_iot_data.DataOffset = _offset + _Last_size;
                                         parsed_iot_data.Result = eventData.Status;
                                         parsed_iot_data.Payload_Data = Get_PayloadData(eventData.Payload, _payload_ca_header_size, _Last_size);
@@ -392,9 +392,7 @@ namespace HIDCoreLibrary
                             }
 
                             // 默认按原格式处理
-                            ParseDockAttributeCommand(eventData.Payload);
-
-                            break;
+                            return ParseDockAttributeCommand(eventData.Payload);
 
                         case 0x84:
                             // Payload[1] selects which piece of connected-device information this
@@ -410,9 +408,7 @@ namespace HIDCoreLibrary
                                 case ConnectedDeviceType.EDID:
                                     return ParseEDID(eventData.Payload);
                                 case ConnectedDeviceType.PD:
-                                    // Result discarded, so a PD reply also ends as NoDataForTest.
-                                    ParsePD(eventData.Payload);
-                                    break;
+                                    return ParsePD(eventData.Payload);
                             }
                             break;
 
