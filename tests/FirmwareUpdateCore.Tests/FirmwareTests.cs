@@ -85,7 +85,8 @@ public class DeviceJobTests : StandInTest
     [Fact]
     public async Task Update_flashes_every_chip_with_progress_and_a_fresh_read_shows_the_new_versions()
     {
-        foreach (BaseDevice device in new BaseDevice[] { new HB920(), new M30() })
+        // The VL817 stand-in writes its result line in stages, as the real tool may.
+        foreach (BaseDevice device in new BaseDevice[] { new HB920(), new HB921(), new M30() })
         {
             var progress = new List<float>();
             device.ProgressChanged += progress.Add;
@@ -96,7 +97,7 @@ public class DeviceJobTests : StandInTest
             Assert.Equal(100f, progress.Last());
             Assert.Contains(progress, p => p > 0 && p < 100);
 
-            var fresh = device is HB920 ? (BaseDevice)new HB920() : new M30();
+            var fresh = (BaseDevice)Activator.CreateInstance(device.GetType())!;
             await fresh.ReadAllChipsVersionAsync();
             Assert.All(fresh.Chips, c => Assert.Equal(c.LatestVersion, c.CurrentVersion));
             Assert.All(fresh.Chips, c => Assert.False(c.NeedUpdate));
@@ -196,6 +197,16 @@ public class ChipRuleTests : StandInTest
         var hb921 = new HB921();
         await hb921.VL817.ReadChipFWVersionAsync();
         Assert.Equal(expected, hb921.VL817.CurrentVersion);
+    }
+
+    [Fact]
+    public async Task VL817_stdout_version_label_is_matched_in_any_case()
+    {
+        const string tool = "#!/bin/sh\ncd \"$(dirname \"$0\")\"\necho 'Return_Value = 0x00000000' > Result.txt; echo 'Fw Version : 3234'\n";
+        foreach (var device in new[] { "HB920", "HB921", "HB922" }) Change(device + "/VL817/VL817_ISP.exe", tool, executable: true);
+        var chips = new BaseChip[] { new HB920().VL817, new HB921().VL817, new HB922().VL817 };
+        foreach (var chip in chips) await chip.ReadChipFWVersionAsync();
+        Assert.Equal(new[] { "3234", "3234", "3234_3234" }, chips.Select(c => c.CurrentVersion));
     }
 
     [Fact]

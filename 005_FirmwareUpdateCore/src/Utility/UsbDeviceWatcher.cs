@@ -104,6 +104,8 @@ namespace FirmwareUpdateCore.Utility
             try
             {
                 var present = await Task.Run(() => GetPresentVidPids());
+                // A failed scan is no news: the last state stands until the next tick.
+                if (present == null) return;
                 // Exclusivity is applied before the diff, so a device suppressed by its group
                 // never raises Arrived.
                 var connected = ApplyExclusiveGroups(GetConnected(_candidates, present), _exclusiveGroups);
@@ -158,7 +160,7 @@ namespace FirmwareUpdateCore.Utility
         {
             // Static and independent of any watcher state, so it is usable before a watcher is
             // started.
-            return Task.Run(() => ApplyExclusiveGroups(GetConnected(candidates, GetPresentVidPids()), exclusiveGroups));
+            return Task.Run(() => ApplyExclusiveGroups(GetConnected(candidates, GetPresentVidPids() ?? new()), exclusiveGroups));
         }
 
         /// <summary>
@@ -166,7 +168,7 @@ namespace FirmwareUpdateCore.Utility
         /// </summary>
         public static async Task<(bool ok, int vid, int pid)> TryResolvePresentVidPidAsync(UsbDeviceCandidate candidate)
         {
-            var present = await Task.Run(() => GetPresentVidPids());
+            var present = await Task.Run(() => GetPresentVidPids()) ?? new();
             foreach (var sig in candidate.Signatures)
             {
                 // An empty signature never matches; otherwise All() on an empty array would report
@@ -243,7 +245,7 @@ namespace FirmwareUpdateCore.Utility
             return string.Join(", ", parts);
         }
 
-        private static HashSet<(int vid, int pid)> GetPresentVidPids()
+        private static HashSet<(int vid, int pid)>? GetPresentVidPids()
         {
             var result = new HashSet<(int, int)>();
             try
@@ -276,9 +278,9 @@ namespace FirmwareUpdateCore.Utility
             catch (Exception ex)
             {
                 ProcessHelper.Log($"UsbDeviceWatcher: scan USB devices failed: {ex.Message}");
+                // A partial or empty set would look like every device was removed.
+                return null;
             }
-            // On a WMI failure, whatever was collected so far is returned, possibly empty. That
-            // looks like every device was removed.
             return result;
         }
     }

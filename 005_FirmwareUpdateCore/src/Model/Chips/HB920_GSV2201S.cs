@@ -36,12 +36,12 @@ namespace FirmwareUpdateCore.Model.Chips
             }
 
             // Clears the old result so an earlier run's FW_VER is not reused.
-            await ProcessHelper.SafeDeleteAsync(LogFilePath);
+            bool cleared = await ProcessHelper.SafeDeleteAsync(LogFilePath);
 
             // Prefer the tool's own stdout so the result is not lost if the result-file write fails.
             var fromStdout = ParseVersionFromOutput(await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, FWFileInfo1.ReadHub1Arg));
-            // Falls back to the result file when stdout has no FW_VER.
-            var versionStr = fromStdout ?? ParseVersionFromOutput(SafeReadAllText(LogFilePath));
+            // Falls back to the result file when stdout has no FW_VER and the old file was cleared.
+            var versionStr = fromStdout ?? (cleared ? ParseVersionFromOutput(SafeReadAllText(LogFilePath)) : null);
 
             if (versionStr == null)
             {

@@ -52,13 +52,13 @@ namespace FirmwareUpdateCore.Model.Chips
         {
             // Clears any result file left by an earlier run so an old file is never parsed as this
             // run's answer.
-            await ProcessHelper.SafeDeleteAsync(ResultPath);
+            bool cleared = await ProcessHelper.SafeDeleteAsync(ResultPath);
 
             string stdout = await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, arg);
 
             // A missing or unparsable result file is not an error here; the console output is
             // tried next.
-            if (await WaitForFileReadyAsync(ResultPath, TimeSpan.FromSeconds(30), false))
+            if (cleared && await WaitForFileReadyAsync(ResultPath, TimeSpan.FromSeconds(30), false))
             {
                 string? parsed = ParseVersionFromReturnValue(SafeReadAllText(ResultPath));
                 if (parsed != null) return parsed;
@@ -85,9 +85,9 @@ namespace FirmwareUpdateCore.Model.Chips
         private static string? ParseVersionFromStdout(string stdout)
         {
             if (string.IsNullOrWhiteSpace(stdout)) return null;
-            // Accepts "FW Ver:", "FWVersion=" and similar, with optional 0x and 2 to 4 hex digits;
+            // Accepts "FW Ver:", "FWVersion=" and similar in any letter case, with optional 0x and 2 to 4 hex digits;
             // "FW Ver: 0x12" gives "0012".
-            Match m = Regex.Match(stdout, @"FW\s*Ver(?:sion)?\s*[:=]\s*(?:0x)?([0-9A-Fa-f]{2,4})");
+            Match m = Regex.Match(stdout, @"FW\s*Ver(?:sion)?\s*[:=]\s*(?:0x)?([0-9A-Fa-f]{2,4})", RegexOptions.IgnoreCase);
             if (!m.Success) return null;
             if (!uint.TryParse(m.Groups[1].Value, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint reg)) return null;
             return ((ushort)(reg & 0xFFFF)).ToString("X4");
@@ -154,14 +154,16 @@ namespace FirmwareUpdateCore.Model.Chips
         private static async Task<string> WaitForNonEmptyContentAsync(string filePath, TimeSpan timeout)
         {
             DateTime start = DateTime.UtcNow;
+            string text = string.Empty;
             while (DateTime.UtcNow - start < timeout)
             {
-                string text = SafeReadAllText(filePath);
-                if (!string.IsNullOrWhiteSpace(text)) return text;
+                text = SafeReadAllText(filePath);
+                // A line written in stages shows its label first; wait for the value.
+                if (Regex.IsMatch(text, @"Return_Value\s*=\s*0x[0-9A-Fa-f]+")) return text;
                 await Task.Delay(100);
             }
 
-            return string.Empty;
+            return text;
         }
 
         /// <summary>

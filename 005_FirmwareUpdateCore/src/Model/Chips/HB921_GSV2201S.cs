@@ -28,13 +28,13 @@ namespace FirmwareUpdateCore.Model.Chips
             }
 
             // Removes the previous log so the fallback below reads only this run's output.
-            await ProcessHelper.SafeDeleteAsync(LogFilePath);
+            bool cleared = await ProcessHelper.SafeDeleteAsync(LogFilePath);
             string stdout = await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, FWFileInfo1.ReadHub1Arg);
 
             string? version = ParseVersionFromOutput(stdout);
 
-            // Fallback: the version may be in the log file instead.
-            if (version == null)
+            // Fallback: the version may be in the log file instead, once the old one is gone.
+            if (version == null && cleared)
                 version = ParseVersionFromOutput(SafeReadAllText(LogFilePath));
 
             if (version == null)

@@ -49,12 +49,12 @@ namespace FirmwareUpdateCore.Model.Chips
         private async Task<string?> ReadHubVersionAsync(string arg)
         {
             // Clears a stale result file so an old file is never parsed as this run's answer.
-            await ProcessHelper.SafeDeleteAsync(ResultPath);
+            bool cleared = await ProcessHelper.SafeDeleteAsync(ResultPath);
 
             string stdout = await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, arg);
 
             // A missing or unparsable result file falls back to the console output.
-            if (await WaitForFileReadyAsync(ResultPath, TimeSpan.FromSeconds(30), false))
+            if (cleared && await WaitForFileReadyAsync(ResultPath, TimeSpan.FromSeconds(30), false))
             {
                 string? parsed = ParseVersionFromReturnValue(SafeReadAllText(ResultPath));
                 if (parsed != null) return parsed;
@@ -80,7 +80,7 @@ namespace FirmwareUpdateCore.Model.Chips
         {
             if (string.IsNullOrWhiteSpace(stdout)) return null;
             // Optional 0x and 2 to 4 hex digits; "FW Version=A1" gives "00A1".
-            Match m = Regex.Match(stdout, @"FW\s*Ver(?:sion)?\s*[:=]\s*(?:0x)?([0-9A-Fa-f]{2,4})");
+            Match m = Regex.Match(stdout, @"FW\s*Ver(?:sion)?\s*[:=]\s*(?:0x)?([0-9A-Fa-f]{2,4})", RegexOptions.IgnoreCase);
             if (!m.Success) return null;
             if (!uint.TryParse(m.Groups[1].Value, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint reg)) return null;
             return ((ushort)(reg & 0xFFFF)).ToString("X4");
@@ -146,14 +146,16 @@ namespace FirmwareUpdateCore.Model.Chips
         private static async Task<string> WaitForNonEmptyContentAsync(string filePath, TimeSpan timeout)
         {
             DateTime start = DateTime.UtcNow;
+            string text = string.Empty;
             while (DateTime.UtcNow - start < timeout)
             {
-                string text = SafeReadAllText(filePath);
-                if (!string.IsNullOrWhiteSpace(text)) return text;
+                text = SafeReadAllText(filePath);
+                // A line written in stages shows its label first; wait for the value.
+                if (Regex.IsMatch(text, @"Return_Value\s*=\s*0x[0-9A-Fa-f]+")) return text;
                 await Task.Delay(100);
             }
 
-            return string.Empty;
+            return text;
         }
 
         private async Task<bool> WaitForFileReadyAsync(string filePath, TimeSpan timeout, bool reportProgress)

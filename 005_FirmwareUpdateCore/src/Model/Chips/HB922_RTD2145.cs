@@ -31,10 +31,10 @@ namespace FirmwareUpdateCore.Model.Chips
             }
 
             // Removes the old version file so a failed read cannot report the previous value.
-            await ProcessHelper.SafeDeleteAsync(VersionFilePath);
+            bool cleared = await ProcessHelper.SafeDeleteAsync(VersionFilePath);
             await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, FWFileInfo1.ReadHub1Arg);
 
-            string content = SafeReadAllText(VersionFilePath);
+            string content = cleared ? SafeReadAllText(VersionFilePath) : string.Empty;
             string? version = ParseVersionFromFile(content);
             if (version == null)
             {

@@ -75,10 +75,10 @@ public class HB922_VL817 : BaseChip
     private async Task<string?> ReadHubVersionAsync(string arg)
     {
         // Delete the previous Result.txt
-        await ProcessHelper.SafeDeleteAsync(ResultPath);
+        var cleared = await ProcessHelper.SafeDeleteAsync(ResultPath);
         var stdout = await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, arg);
         // A result file that shows no version still falls through to the stdout parse below.
-        if (await WaitForFileReadyAsync(ResultPath, TimeSpan.FromSeconds(30), reportProgress: false))
+        if (cleared && await WaitForFileReadyAsync(ResultPath, TimeSpan.FromSeconds(30), reportProgress: false))
         {
             var ret = ParseVersionFromReturnValue(SafeReadAllText(ResultPath));
             if (ret != null)
@@ -132,7 +132,7 @@ public class HB922_VL817 : BaseChip
         }
 
         // Fw Version : 3234  or  Fw Ver : 0x3234 
-        var match = Regex.Match(stdout, @"FW\s*Ver(?:sion)?\s*[:=]\s*(?:0x)?([0-9A-Fa-f]{2,4})");
+        var match = Regex.Match(stdout, @"FW\s*Ver(?:sion)?\s*[:=]\s*(?:0x)?([0-9A-Fa-f]{2,4})", RegexOptions.IgnoreCase);
         if (!match.Success)
         {
             return null;
@@ -213,10 +213,12 @@ public class HB922_VL817 : BaseChip
     private static async Task<string> WaitForNonEmptyContentAsync(string filePath, TimeSpan timeout)
     {
         var start = DateTime.UtcNow;
+        var content = string.Empty;
         while (DateTime.UtcNow - start < timeout)
         {
-            var content = SafeReadAllText(filePath);
-            if (!string.IsNullOrWhiteSpace(content))
+            content = SafeReadAllText(filePath);
+            // A line written in stages shows its label first; wait for the value.
+            if (Regex.IsMatch(content, @"Return_Value\s*=\s*0x[0-9A-Fa-f]+"))
             {
                 return content;
             }
@@ -224,7 +226,7 @@ public class HB922_VL817 : BaseChip
             await Task.Delay(100);
         }
 
-        return string.Empty;
+        return content;
     }
 
     // Poll until the file can be opened, optionally updating the progress bar
