@@ -105,6 +105,7 @@ public static class DataCenter
         string lang = "en-US";
         if (DataCenter.CurrentLang == "简体中文")      lang = "zh-CN";
         else if (DataCenter.CurrentLang == "English")  lang = "en-US";
+        else if (DataCenter.CurrentLang == "繁體中文")  lang = "zh-TW";
 
         string uri = $"nortebex://open?from=RennoVex&lang={Uri.EscapeDataString(lang)}";
         try {

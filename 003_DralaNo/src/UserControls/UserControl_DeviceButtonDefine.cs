@@ -811,7 +811,8 @@ namespace DralaNo.UserControls
                 // of the file, so "Gen2.buttondefine.selected_none.png" becomes
                 // "DralaNo.image.Gen2.buttondefine.selected_none.png".
                 string resName = $"DralaNo.image.{fileName}";
-                using var stream = assembly.GetManifestResourceStream(resName);
+                // Not disposed here: the image reads from its stream for as long as it lives.
+                var stream = assembly.GetManifestResourceStream(resName);
                 // A missing resource yields a null stream and the method returns null, so tiles
                 // then show no picture.
                 if (stream != null) return Image.FromStream(stream);
