@@ -160,20 +160,21 @@ namespace G_Upgrade_Console
             List<string> comports = new List<string>();
 
             RegistryKey rk1 = Registry.LocalMachine;
-            RegistryKey rk2 = rk1.OpenSubKey("SYSTEM\\CurrentControlSet\\Enum");
+            using RegistryKey rk2 = rk1.OpenSubKey("SYSTEM\\CurrentControlSet\\Enum");
             foreach (String s3 in rk2.GetSubKeyNames())
             {
-                RegistryKey rk3 = rk2.OpenSubKey(s3);
+                using RegistryKey rk3 = rk2.OpenSubKey(s3);
                 foreach (String s in rk3.GetSubKeyNames())
                 {
                     if (_rx.Match(s).Success)
                     {
-                        RegistryKey rk4 = rk3.OpenSubKey(s);
+                        using RegistryKey rk4 = rk3.OpenSubKey(s);
                         foreach (String s2 in rk4.GetSubKeyNames())
                         {
                             // Each device instance under the matching key contributes its
                             // PortName, so a device seen on several ports adds several names.
-                            RegistryKey rk5 = rk4.OpenSubKey(s2).OpenSubKey("Device Parameters");
+                            using RegistryKey rk45 = rk4.OpenSubKey(s2);
+                            using RegistryKey rk5 = rk45.OpenSubKey("Device Parameters");
                             comports.Add((string)rk5.GetValue("PortName"));
                         }
                     }
@@ -567,14 +568,13 @@ namespace G_Upgrade_Console
             bool cmd_ack = false;
             byte[] data2 = new byte[]{(byte)offset,(byte)(offset>>8),(byte)(offset>>16),(byte)(offset>>24),(byte)endaddr,(byte)(endaddr>>8),(byte)(endaddr>>16),(byte)(endaddr>>24),0,0};
 
+            // Clears anything that arrived before the command, so the answer to it is kept.
+            cnt = 0;
             if (DataSend(data) == false)
             {
                 return false;
             }
             ts_key = Environment.TickCount;
-            // Clears anything that arrived before this point. Any byte received between DataSend
-            // and this line is lost.
-            cnt = 0;
             while (Math.Abs(Environment.TickCount - ts_key) < 1000)
             {
                 if (cnt > 0)
