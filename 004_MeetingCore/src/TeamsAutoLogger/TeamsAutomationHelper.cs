@@ -164,7 +164,7 @@ namespace TeamsAutoLogger
             try
             {
                 var info = _muteElement.Current;
-                var process = Process.GetProcessById(info.ProcessId);
+                using var process = Process.GetProcessById(info.ProcessId);
                 
                 // 取得執行檔路徑與版本
                 // 注意：如果是 UWP 版，這裡會因為權限不足而拋出例外導致讀取失敗，所以要包起來
