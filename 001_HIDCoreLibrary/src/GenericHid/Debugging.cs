@@ -42,7 +42,7 @@ namespace GenericHid
           int dwFlags,
           ref long lpSource,
           int dwMessageId,
-          int dwLanguageZId,
+          int dwLanguageId,
           System.Text.StringBuilder lpBuffer,
           int nSize,
           IntPtr arguments);

@@ -294,11 +294,11 @@ public struct GetDockAttributeCmd : IHIDCommand
         // Only device attributes (type 0x00) and port attributes get a payload. Any other type
         // leaves it null, which CreatePacket sends as an empty payload with size 0.
         payload = null;
-        if ((byte)attributePara.attributeType == 0x00)
+        if (attributePara.attributeType == AttributeType.Device)
         {
             // Bytes 3 to 5 stay zero.
             payload = new byte[6];
-            payload[0] = (byte)0x00;
+            payload[0] = 0x00;
             payload[1] = attributePara.totalPortNum;
             payload[2] = (byte)attributePara.FeatureSupport;
         }
@@ -306,7 +306,7 @@ public struct GetDockAttributeCmd : IHIDCommand
         {
             // Bytes 3 to 11 stay zero.
             payload = new byte[12];
-            payload[0] = (byte)0x01;
+            payload[0] = 0x01;
             payload[1] = attributePara.targetPortNum;
             payload[2] = (byte)attributePara.portType;
         }

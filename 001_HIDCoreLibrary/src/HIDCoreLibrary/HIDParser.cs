@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using HIDCoreLibrary;
 
 namespace HIDCoreLibrary
 {
@@ -37,14 +36,7 @@ namespace HIDCoreLibrary
             };
 
             // Parse specific command type
-            var parsedEvent = ProcessCommand(eventData, data);
-            // ProcessCommand never returns null, because its fallback is NoDataForTest; this null
-            // check never fires.
-            if (parsedEvent != null)
-            {
-                return parsedEvent;
-            }
-            return null;
+            return ProcessCommand(eventData, data);
 
         }
 
@@ -607,12 +599,11 @@ namespace HIDCoreLibrary
                     responseBuilder.Append(":");
                 }
             }
-            byte RSSI = Convert.ToByte(payload[7]);
             return new GetMacAddrEvent
             {
                 type = type,
                 MACAddr = responseBuilder.ToString(),
-                RSSI = RSSI
+                RSSI = payload[7]
             };
         }
         
@@ -681,7 +672,6 @@ namespace HIDCoreLibrary
             // USB version.
             bool alwaysOnFlag = (details[1] & 0b00010000) != 0;
             bool usbDFPFlag = (details[1] & 0b00100000) != 0;
-            int usbVersion = details[0];
             int usbSpeed = details[1] & 0x0F;
 
             string usbSpeedString = usbSpeed switch
@@ -699,8 +689,8 @@ namespace HIDCoreLibrary
             var usbPortAttribute = new USBPortAttribute
             {
                 USBVersion = details[0],
-                AlwaysOnFlag = ((details[1] & 0b00010000) != 0),
-                USBDFPFlag = ((details[1] & 0b00100000) != 0),
+                AlwaysOnFlag = alwaysOnFlag,
+                USBDFPFlag = usbDFPFlag,
                 USBSpeed = usbSpeedString
             };
 

@@ -24,7 +24,7 @@ internal class RawInputReceiverWindow : NativeWindow
             Y = 0,
             Width = 0,
             Height = 0,
-            Style = unchecked((int)0x800000)
+            Style = 0x800000
         });
     }
 
