@@ -173,8 +173,8 @@ namespace G_Upgrade_Console
                         {
                             // Each device instance under the matching key contributes its
                             // PortName, so a device seen on several ports adds several names.
-                            using RegistryKey rk45 = rk4.OpenSubKey(s2);
-                            using RegistryKey rk5 = rk45.OpenSubKey("Device Parameters");
+                            using RegistryKey rk_instance = rk4.OpenSubKey(s2);
+                            using RegistryKey rk5 = rk_instance.OpenSubKey("Device Parameters");
                             comports.Add((string)rk5.GetValue("PortName"));
                         }
                     }
@@ -201,7 +201,7 @@ namespace G_Upgrade_Console
         public bool enter_update()
         {
             int ts_key;
-            byte []data=new byte[]{(byte)'Z',(byte)0xA5,(byte)'U',(byte)0xAA,(byte)'U',(byte)'P',(byte)'D',(byte)'T'};
+            byte []data=new byte[]{(byte)'Z',0xA5,(byte)'U',0xAA,(byte)'U',(byte)'P',(byte)'D',(byte)'T'};
 
             if(DataSend(data)==false)
             {
@@ -232,7 +232,7 @@ namespace G_Upgrade_Console
         public bool enter_protection_update(ref byte[] raw_key)
         {
             int ts_key;
-            byte[] data = new byte[] { (byte)'Z', (byte)0xA5, (byte)'U', (byte)0xAA, (byte)'U', (byte)'P', (byte)'D', (byte)'T' };
+            byte[] data = new byte[] { (byte)'Z', 0xA5, (byte)'U', 0xAA, (byte)'U', (byte)'P', (byte)'D', (byte)'T' };
 
             if (DataSend(data) == false)
             {
@@ -303,7 +303,7 @@ namespace G_Upgrade_Console
             int ts_key;
             // A command frame is 0xCC, a code, 0x33. The code is one of the SYS_UPDT_MSGs values,
             // here EXIT.
-            byte[] data = new byte[]{(byte)0xCC,(byte)10,(byte)0x33};
+            byte[] data = new byte[]{0xCC,(byte)SYS_UPDT_MSGs.EXIT,0x33};
             if (DataSend(data) == false)
             {
                 return false;
@@ -333,7 +333,7 @@ namespace G_Upgrade_Console
         {
             int ts_key;
 
-            byte[] data = new byte[]{(byte)0xCC,(byte)1,(byte)0x33};
+            byte[] data = new byte[]{0xCC,(byte)SYS_UPDT_MSGs.RD_FLASHID,0x33};
             if (DataSend(data) == false)
             {
                 return false;
@@ -363,7 +363,7 @@ namespace G_Upgrade_Console
         public bool rd_flashdata(uint offset,byte len,ref byte[] value)
         {
             int ts_key;
-            byte[] data = new byte[]{(byte)0xCC,(byte)2,(byte)0x33};
+            byte[] data = new byte[]{0xCC,(byte)SYS_UPDT_MSGs.RD_FLASHDATA,0x33};
             bool cmd_ack = false;
             byte[] data2=new byte[6];
 
@@ -445,7 +445,7 @@ namespace G_Upgrade_Console
         {
             int ts_key;
 
-            byte[] data = new byte[]{(byte)0xCC,(byte)3,(byte)0x33};
+            byte[] data = new byte[]{0xCC,(byte)SYS_UPDT_MSGs.RD_FLASHSR,0x33};
             if (DataSend(data) == false)
             {
                 return false;
@@ -477,7 +477,7 @@ namespace G_Upgrade_Console
 
             // The new register value travels as a fourth byte of the same frame, with no second
             // phase.
-            byte[] data = new byte[]{(byte)0xCC,(byte)4,(byte)0x33,sr};
+            byte[] data = new byte[]{0xCC,(byte)SYS_UPDT_MSGs.WR_FLASHSR,0x33,sr};
 
             if (DataSend(data) == false)
             {
@@ -505,7 +505,7 @@ namespace G_Upgrade_Console
         {
             int ts_key;
 
-            byte[] data = new byte[]{(byte)0xCC,(byte)5,(byte)0x33};
+            byte[] data = new byte[]{0xCC,(byte)SYS_UPDT_MSGs.ERASE_BLOCK,0x33};
             bool cmd_ack = false;
             byte[] data2 = new byte[]{(byte)offset,(byte)(offset>>8),(byte)(offset>>16),(byte)(offset >> 24),(byte)endaddr,(byte)(endaddr>>8),(byte)(endaddr>>16),(byte)(endaddr>>24),0};
 
@@ -564,7 +564,7 @@ namespace G_Upgrade_Console
         {
             int ts_key;
 
-            byte[] data = new byte[]{(byte)0xCC,(byte)6,(byte)0x33};
+            byte[] data = new byte[]{0xCC,(byte)SYS_UPDT_MSGs.PROG_PAGE,0x33};
             bool cmd_ack = false;
             byte[] data2 = new byte[]{(byte)offset,(byte)(offset>>8),(byte)(offset>>16),(byte)(offset>>24),(byte)endaddr,(byte)(endaddr>>8),(byte)(endaddr>>16),(byte)(endaddr>>24),0,0};
 
