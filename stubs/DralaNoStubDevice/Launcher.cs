@@ -4,6 +4,7 @@
 //   press <control id> <trigger>   the device sends HardwareButtonEvent 01 E0 02 <id> <trigger> (trigger 1 to 4)
 //   mute <0|1>                     the device sends MuteStateNotification 01 E1 01 <state>
 //   unplug / plug                  the device leaves / rejoins the device list
+using DralaNo;
 using DralaNo.HIDCore;
 
 namespace DralaNoStubDevice;
@@ -32,9 +33,9 @@ internal static class Launcher
             string command = words.FirstOrDefault()?.ToLowerInvariant();
             if (command == "press" && words.Length == 3 && byte.TryParse(words[1], out byte id)
                 && byte.TryParse(words[2], out byte trigger) && trigger >= 1 && trigger <= 4)
-                Report(device, 0xE0, id, trigger);
+                Report(device, HIDCommand.HardwareButtonEvent, id, trigger);
             else if (command == "mute" && words.Length == 2 && (words[1] == "0" || words[1] == "1"))
-                Report(device, 0xE1, byte.Parse(words[1]));
+                Report(device, HIDCommand.MuteStateNotification, byte.Parse(words[1]));
             else if (command == "unplug" && words.Length == 1)
             {
                 devices.Remove(device);
@@ -50,9 +51,9 @@ internal static class Launcher
         }
     }
 
-    private static void Report(StubHidDevice device, byte command, params byte[] data)
+    private static void Report(StubHidDevice device, HIDCommand command, params byte[] data)
     {
-        byte[] frame = new byte[] { 0x01, command, (byte)data.Length }.Concat(data).ToArray();
+        byte[] frame = new byte[] { HIDManager.ReportId, (byte)command, (byte)data.Length }.Concat(data).ToArray();
         string hex = BitConverter.ToString(frame).Replace("-", " ");
         Console.WriteLine(device.SendReport(frame) ? $"sent {hex}" : $"not sent (the host has the device closed): {hex}");
     }

@@ -6,6 +6,8 @@
 // host has it open.
 using System.Collections.Concurrent;
 using System.Text;
+using DralaNo;
+using DralaNo.HIDCore;
 using HidSharp;
 
 namespace DralaNoStubDevice;
@@ -85,27 +87,27 @@ public class StubHidDevice : HidDevice
         byte[] data = request.Skip(3).Take(count).ToArray();
         switch (cmd)
         {
-            case 0x01 when data.Length >= 1:
+            case (byte)HIDCommand.GetDeviceInfo when data.Length >= 1:
                 byte field = data[0];
-                if (field == 4)
-                    return Reply(cmd, new byte[] { 4, (byte)Controls.Count }.Concat(Controls.SelectMany(c => new[] { c.Id, c.Type, c.Mask })).ToArray());
-                string text = field == 1 ? ModelName : field == 2 ? SerialNumberText : field == 3 ? ManufactureDate : null;
+                if (field == (byte)DataType.DeviceButtonDefine)
+                    return Reply(cmd, new byte[] { field, (byte)Controls.Count }.Concat(Controls.SelectMany(c => new[] { c.Id, c.Type, c.Mask })).ToArray());
+                string text = field == (byte)DataType.ModelName ? ModelName : field == (byte)DataType.SerialNumber ? SerialNumberText : field == (byte)DataType.ManufactureDate ? ManufactureDate : null;
                 return text == null ? Reply(cmd, 0xFF) : Reply(cmd, new[] { field }.Concat(Encoding.ASCII.GetBytes(text)).ToArray());
-            case 0x05 when data.Length >= 4:
+            case (byte)HIDCommand.SetButtonDefinition when data.Length >= 4:
                 if (!Controls.Any(c => c.Id == data[0])) return Reply(cmd, 0x02);
                 // A hotkey with no main key cannot be pressed: refused.
-                if (data[2] == 4 && data.Length < 5) return Reply(cmd, 0x01);
+                if (data[2] == (byte)DeviceActionValue.HotKey && data.Length < 5) return Reply(cmd, 0x01);
                 Definitions[(data[0], data[1])] = (data[2], data.Skip(3).ToArray());
                 return Reply(cmd, 0x00);
-            case 0x06 when data.Length >= 2:
+            case (byte)HIDCommand.GetButtonDefinition when data.Length >= 2:
                 if (!SupportsGetButtonDefinition) return Reply(cmd, 0xFF);
                 var def = Definitions.TryGetValue((data[0], data[1]), out var d) ? d : ((byte)0, new byte[] { 0 });
                 return Reply(cmd, new[] { data[0], data[1], def.Item1 }.Concat(def.Item2).ToArray());
-            case 0x02:
-            case 0x03:
-            case 0x04:
-            case 0x07:
-            case 0x70:
+            case (byte)HIDCommand.ControlState:
+            case (byte)HIDCommand.SetLEDColor:
+            case (byte)HIDCommand.SetHostOS:
+            case (byte)HIDCommand.SetMuteState:
+            case (byte)HIDCommand.KeepAlive:
                 return Reply(cmd, 0x00);
             default:
                 return new byte[] { request[0], 0xFF, 1, cmd };
@@ -113,7 +115,7 @@ public class StubHidDevice : HidDevice
     }
 
     private static byte[] Reply(byte cmd, params byte[] data)
-        => new byte[] { 0x01, (byte)(cmd | 0x80), (byte)data.Length }.Concat(data).ToArray();
+        => new byte[] { HIDManager.ReportId, (byte)(cmd | 0x80), (byte)data.Length }.Concat(data).ToArray();
 }
 
 public class StubHidStream : HidStream

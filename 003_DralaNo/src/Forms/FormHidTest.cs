@@ -136,12 +136,12 @@ namespace DralaNo.Forms
                 // Replies whose byte [1] is 0x81 are device-info answers; byte [3] selects the
                 // field, and byte [2] is read as a length. At least four bytes are needed before
                 // either is read.
-                if (bytes.Length >= 4 && bytes[1] == 0x81)
+                if (bytes.Length >= 4 && bytes[1] == (byte)HIDCommand.RespGetDeviceInfo)
                 {
                     byte infoField = bytes[3];
                     int lenField = bytes[2];
 
-                    if (infoField == 0x01 || infoField == 0x02 || infoField == 0x03)
+                    if (infoField == (byte)DataType.ModelName || infoField == (byte)DataType.SerialNumber || infoField == (byte)DataType.ManufactureDate)
                     {
                         // Payload length determined by Byte [2] minus reporting bytes
                         int payloadLen = Math.Min(lenField - 1, bytes.Length - 4);
@@ -150,11 +150,11 @@ namespace DralaNo.Forms
                             // Trailing NULs are padding in the report and are trimmed so the value
                             // prints without them.
                             string val = System.Text.Encoding.ASCII.GetString(bytes, 4, payloadLen).TrimEnd('\0');
-                            string type = infoField == 0x01 ? "Model Name" : infoField == 0x02 ? "Serial Number" : "Manufacture Date";
+                            string type = infoField == (byte)DataType.ModelName ? "Model Name" : infoField == (byte)DataType.SerialNumber ? "Serial Number" : "Manufacture Date";
                             LogParsed($"[Legacy RX Parsed] {type}: {val}");
                         }
                     }
-                    else if (infoField == 0x04 && bytes.Length >= 5)
+                    else if (infoField == (byte)DataType.DeviceButtonDefine && bytes.Length >= 5)
                     {
                         // Byte [4] is the control count, followed by 3-byte records (id, type,
                         // mask) starting at offset 5. Example: control 2 is at bytes 11..13.
@@ -203,7 +203,7 @@ namespace DralaNo.Forms
                         LogParsed($"[Legacy RX Parsed] Capacity: {infoStr}");
                     }
                 }
-                else if (bytes.Length >= 6 && bytes[1] == 0x86)
+                else if (bytes.Length >= 6 && bytes[1] == (byte)HIDCommand.RespGetButtonDefinition)
                 {
                     byte ctrlId = bytes[3];
                     byte action = bytes[4];
@@ -230,9 +230,8 @@ namespace DralaNo.Forms
                         if (function >= 0 && function < cmbFunc.Items.Count)
                             cmbFunc.SelectedIndex = function;
                             
-                        // Function 4 is HotKey in the cmbFunc list; only then is the hotkey byte
-                        // shown.
-                        if (function == 4)
+                        // Only for HotKey is the hotkey byte shown.
+                        if (function == (byte)DeviceActionValue.HotKey)
                             txtHotkeyInput.Text = hotkeyByte.ToString();
                         else
                             txtHotkeyInput.Text = "";
@@ -323,25 +322,25 @@ namespace DralaNo.Forms
 
         private void BtnGetModel_Click(object? sender, EventArgs e)
         {
-            string hex = HIDManager.BuildGetDeviceInfo(1);
+            string hex = HIDManager.BuildGetDeviceInfo((byte)DataType.ModelName);
             SendHidCommand(hex, "Get Info: Model Name");
         }
 
         private void BtnGetSerial_Click(object? sender, EventArgs e)
         {
-            string hex = HIDManager.BuildGetDeviceInfo(2);
+            string hex = HIDManager.BuildGetDeviceInfo((byte)DataType.SerialNumber);
             SendHidCommand(hex, "Get Info: Serial Number");
         }
 
         private void BtnGetDate_Click(object? sender, EventArgs e)
         {
-            string hex = HIDManager.BuildGetDeviceInfo(3);
+            string hex = HIDManager.BuildGetDeviceInfo((byte)DataType.ManufactureDate);
             SendHidCommand(hex, "Get Info: Manufacture Date");
         }
 
         private void BtnGetCapacity_Click(object? sender, EventArgs e)
         {
-            string hex = HIDManager.BuildGetDeviceInfo(4);
+            string hex = HIDManager.BuildGetDeviceInfo((byte)DataType.DeviceButtonDefine);
             SendHidCommand(hex, "Get Info: Capacity");
         }
 

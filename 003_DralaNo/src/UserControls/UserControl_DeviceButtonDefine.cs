@@ -488,8 +488,7 @@ namespace DralaNo.UserControls
             // 點擊與選取狀態
             if (_selectedButton.Actions.ContainsKey(DeviceEventTrigger.Pressed))
             {
-                var actText = _selectedButton.Actions[DeviceEventTrigger.Pressed];
-                var currentFn = actText.Function;
+                var currentFn = _selectedButton.Actions[DeviceEventTrigger.Pressed].Function;
 
                 UpdateTileVisual(pnlPressed_Screen, pbPressed_Screen, lblPressed_Screen, currentFn == DeviceActionValue.DisplayOnOff, _imgSelectedScreen, _imgUnselectedScreen);
                 UpdateTileVisual(pnlPressed_Hotkey, pbPressed_Hotkey, lblPressed_Hotkey, currentFn == DeviceActionValue.HotKey, _imgSelectedHotkey, _imgUnselectedHotkey);
@@ -499,8 +498,7 @@ namespace DralaNo.UserControls
 
             if (_selectedButton.Actions.ContainsKey(DeviceEventTrigger.LongPressed))
             {
-                var actText = _selectedButton.Actions[DeviceEventTrigger.LongPressed];
-                var currentFn = actText.Function;
+                var currentFn = _selectedButton.Actions[DeviceEventTrigger.LongPressed].Function;
                 UpdateTileVisual(pnlLongPressed_Screen, pbLongPressed_Screen, lblLongPressed_Screen, currentFn == DeviceActionValue.DisplayOnOff, _imgSelectedScreen, _imgUnselectedScreen);
                 UpdateTileVisual(pnlLongPressed_Hotkey, pbLongPressed_Hotkey, lblLongPressed_Hotkey, currentFn == DeviceActionValue.HotKey, _imgSelectedHotkey, _imgUnselectedHotkey);
                 UpdateTileVisual(pnlLongPressed_Screenshot, pbLongPressed_Screenshot, lblLongPressed_Screenshot, currentFn == DeviceActionValue.Screenshot, _imgSelectedScreenshot, _imgUnselectedScreenshot);
@@ -543,7 +541,7 @@ namespace DralaNo.UserControls
         }
 
         // ==========================================
-        // ✅ 1. 裝置狀態同步 (Base Station 專屬)
+        // 裝置狀態同步 (Base Station 專屬)
         // ==========================================
         public async Task SyncFromDevice(bool forceRefreshCapacity = false)
         {
@@ -566,7 +564,7 @@ namespace DralaNo.UserControls
                 if (forceRefreshCapacity || _buttons == null || _buttons.Count == 0)
                 {
                     DiagnosticLogger.Log("Requesting Device Capacity (0x04)...", LogArea.HID);
-                    await HIDSender.GetDeviceInfo(0x04);
+                    await HIDSender.GetDeviceInfo((byte)DataType.DeviceButtonDefine);
                     // 注意：接收到 0x04 Capacity 後會由 HIDReceiver 觸發後續的按鈕查詢
                     return;
                 }
