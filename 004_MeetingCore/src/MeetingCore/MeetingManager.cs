@@ -38,28 +38,28 @@ namespace MeetingCore
             // history, Teams wins.
             if (teamsMeeting && zoomMeeting)
             {
-                if (MeetingApp1 == MeetingApp.Teams) return MeetingApp.Teams;
-                if (MeetingApp1 == MeetingApp.Zoom) return MeetingApp.Zoom;
-                MeetingApp1 = MeetingApp.Teams;
+                if (LastDetectedApp == MeetingApp.Teams) return MeetingApp.Teams;
+                if (LastDetectedApp == MeetingApp.Zoom) return MeetingApp.Zoom;
+                LastDetectedApp = MeetingApp.Teams;
                 return MeetingApp.Teams;
             }
             if (teamsMeeting)
             {
-                MeetingApp1 = MeetingApp.Teams;
+                LastDetectedApp = MeetingApp.Teams;
                 return MeetingApp.Teams;
             }
             if (zoomMeeting)
             {
-                MeetingApp1 = MeetingApp.Zoom;
+                LastDetectedApp = MeetingApp.Zoom;
                 return MeetingApp.Zoom;
             }
-            MeetingApp1 = MeetingApp.None;
+            LastDetectedApp = MeetingApp.None;
             return MeetingApp.None;
         }
         /// <summary>
         /// Remembers the last detected app, which ToggleMuteViaServices uses to route the toggle.
         /// </summary>
-        public static MeetingApp MeetingApp1 = MeetingApp.None;
+        public static MeetingApp LastDetectedApp = MeetingApp.None;
 
         /// <summary>
         /// 使用者選擇要偵測的 App（預設不偵測任何 App）。
@@ -97,11 +97,11 @@ namespace MeetingCore
 
         private static bool ToggleMuteViaServices()
         {
-            if (MeetingApp1 == MeetingApp.Zoom)
+            if (LastDetectedApp == MeetingApp.Zoom)
             {
                 return ZoomService.ToggleMute();
             }
-            else if (MeetingApp1 == MeetingApp.Teams)
+            else if (LastDetectedApp == MeetingApp.Teams)
             {
                 // The Teams toggle is fire-and-forget, so true only means it was dispatched, never
                 // that it succeeded.

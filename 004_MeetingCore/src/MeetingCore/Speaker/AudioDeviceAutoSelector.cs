@@ -60,14 +60,14 @@ public static partial class AudioDeviceAutoSelector
     /// </summary>
     public static void AutoSelectAiAccessory()
     {
-        // Any failure is logged and swallowed. If enumeration throws, line 85 is skipped and the
-        // seen set keeps its previous contents.
+        // Any failure is logged and swallowed. If enumeration throws, the seen set is not
+        // replaced and keeps its previous contents.
         try
         {
             // This set replaces the seen set wholesale. An accessory that disappears is dropped
             // from it, and it counts as new again when it reappears.
             var currentIds = new HashSet<string>();
-            var newLocked = new List<(string Id, DataFlow Flow, string Name)>();
+            var newEndpoints = new List<(string Id, DataFlow Flow, string Name)>();
 
             // On the first call the seen set is empty, so every matching endpoint already
             // connected is switched to.
@@ -87,7 +87,7 @@ public static partial class AudioDeviceAutoSelector
                         currentIds.Add(device.ID);
 
                         if (!_seenEndpointIds.Contains(device.ID))
-                            newLocked.Add((device.ID, device.DataFlow, device.FriendlyName));
+                            newEndpoints.Add((device.ID, device.DataFlow, device.FriendlyName));
                     }
                 }
             }
@@ -98,7 +98,7 @@ public static partial class AudioDeviceAutoSelector
 
             // Step 3: auto-select all new endpoints (usually 1, could be 2 if both
             // Render and Capture appeared in the same poll).
-            foreach (var (id, flow, name) in newLocked)
+            foreach (var (id, flow, name) in newEndpoints)
             {
                 // Render and capture endpoints are each made default separately, one call per new
                 // endpoint.
