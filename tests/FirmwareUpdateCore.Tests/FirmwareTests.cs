@@ -56,14 +56,14 @@ public class DeviceJobTests : StandInTest
     {
         var hb920 = new HB920();
         Assert.Equal(new[] { "HB920_VL817", "HB920_GSV2201S" }, hb920.Chips.Select(c => c.ChipName));
-        Assert.Equal("VL817_ISP.exe", hb920.VL817.FWFileInfo1.ToolName);
+        Assert.Equal("VL817_ISP.exe", hb920.VL817.FWFileInfo.ToolName);
         Assert.Equal(("9123", "1.0.8"), (hb920.VL817.LatestVersion, hb920.GSV2201S.LatestVersion));
         var hb921 = new HB921();
         Assert.Equal(("9124", "1.1.2"), (hb921.VL817.LatestVersion, hb921.GSV2201S.LatestVersion));
         var hb922 = new HB922();
         Assert.Equal(("9125_9126", "1.05"), (hb922.VL817.LatestVersion, hb922.RTD2145.LatestVersion));
         var m30 = new M30();
-        Assert.Equal("M30_CH572.bin", m30.CH572.FWFileInfo1.BinfileName);
+        Assert.Equal("M30_CH572.bin", m30.CH572.FWFileInfo.BinfileName);
         Assert.Equal("V1.3", m30.CH572.LatestVersion);
         Assert.Empty(new M31().Chips);
         Assert.Empty(new Earphone().Chips);

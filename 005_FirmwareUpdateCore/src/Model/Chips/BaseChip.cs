@@ -28,7 +28,7 @@ namespace FirmwareUpdateCore.Model.Chips
         /// Replaced by the owning device during construction; until then the paths below are built
         /// from default values.
         /// </summary>
-        public FWFileInfo FWFileInfo1 { get; internal set; } = new FWFileInfo();
+        public FWFileInfo FWFileInfo { get; internal set; } = new FWFileInfo();
 
         public abstract string ChipName { get; }
 
@@ -66,12 +66,12 @@ namespace FirmwareUpdateCore.Model.Chips
         {
             // Resources/{Device}/{FileName}, where FileName names the chip's tool folder rather
             // than a single file.
-            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", FWFileInfo1.Device, FWFileInfo1.FileName); }
+            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", FWFileInfo.Device, FWFileInfo.FileName); }
         }
 
         protected string ToolPath
         {
-            get { return Path.Combine(ToolFolder, FWFileInfo1.ToolName); }
+            get { return Path.Combine(ToolFolder, FWFileInfo.ToolName); }
         }
 
         // ── OS 드라이버 지원 ──

@@ -17,7 +17,7 @@ namespace FirmwareUpdateCore.Model.Chips
         public override bool IsFirmwareVersionCheck => true;
         public override bool IsFirmwareUpdateRequired => true;
 
-        private string LogFilePath => Path.Combine(ToolFolder, FWFileInfo1.ResultFileName);
+        private string LogFilePath => Path.Combine(ToolFolder, FWFileInfo.ResultFileName);
 
         /// <summary>
         /// Defensive timeout for the firmware-update CLI, so a hanging tool
@@ -39,7 +39,7 @@ namespace FirmwareUpdateCore.Model.Chips
             bool cleared = await ProcessHelper.SafeDeleteAsync(LogFilePath);
 
             // Prefer the tool's own stdout so the result is not lost if the result-file write fails.
-            var fromStdout = ParseVersionFromOutput(await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, FWFileInfo1.ReadHub1Arg));
+            var fromStdout = ParseVersionFromOutput(await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, FWFileInfo.ReadHub1Arg));
             // Falls back to the result file when stdout has no FW_VER and the old file was cleared.
             var versionStr = fromStdout ?? (cleared ? ParseVersionFromOutput(SafeReadAllText(LogFilePath)) : null);
 
@@ -88,7 +88,7 @@ namespace FirmwareUpdateCore.Model.Chips
             }
 
             // Started without waiting; completion is taken from the log file.
-            await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo1.UpdateArg);
+            await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo.UpdateArg);
 
             var code = await WaitForReturnCodeAsync(UpdateTimeout);
             if (code == null)

@@ -19,7 +19,7 @@ namespace FirmwareUpdateCore.Model.Chips
         public override bool IsFirmwareVersionCheck { get => true; }
         public override bool IsFirmwareUpdateRequired { get => true; }
 
-        private string ResultPath => Path.Combine(ToolFolder, $"{FWFileInfo1.ResultFileName}");
+        private string ResultPath => Path.Combine(ToolFolder, FWFileInfo.ResultFileName);
         protected override string DriverInfName => "vl810filter.inf";
         protected override string DriverSysName => "vl810filter.sys";
 
@@ -37,7 +37,7 @@ namespace FirmwareUpdateCore.Model.Chips
                 return;
             }
 
-            string? version = await ReadHubVersionAsync(FWFileInfo1.ReadHub1Arg);
+            string? version = await ReadHubVersionAsync(FWFileInfo.ReadHub1Arg);
             if (version == null)
             {
                 ProcessHelper.Log($"{ChipName}: failed to read Hub1 version.");
@@ -106,7 +106,7 @@ namespace FirmwareUpdateCore.Model.Chips
 
             // All three files must be gone before starting; a file that cannot be deleted aborts
             // the update.
-            foreach (string name in new[] { FWFileInfo1.ResultFileName, DebugLogName, DebugUiLogName })
+            foreach (string name in new[] { FWFileInfo.ResultFileName, DebugLogName, DebugUiLogName })
             {
                 if (!await ProcessHelper.SafeDeleteAsync(Path.Combine(ToolFolder, name)))
                 {
@@ -115,7 +115,7 @@ namespace FirmwareUpdateCore.Model.Chips
                 }
             }
 
-            await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo1.UpdateArg);
+            await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo.UpdateArg);
 
             // Runs for up to ~2 minutes; Result.txt is written when done.
             if (!await WaitForFileReadyAsync(ResultPath, UpdateTimeout, true))

@@ -15,7 +15,7 @@ namespace FirmwareUpdateCore.Model.Chips
         public override bool IsFirmwareVersionCheck { get => true; }
         public override bool IsFirmwareUpdateRequired { get => true; }
 
-        private string LogFilePath => Path.Combine(ToolFolder, $"{FWFileInfo1.ResultFileName}");
+        private string LogFilePath => Path.Combine(ToolFolder, FWFileInfo.ResultFileName);
 
         public override async Task ReadChipFWVersionAsync()
         {
@@ -29,7 +29,7 @@ namespace FirmwareUpdateCore.Model.Chips
 
             // Removes the previous log so the fallback below reads only this run's output.
             bool cleared = await ProcessHelper.SafeDeleteAsync(LogFilePath);
-            string stdout = await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, FWFileInfo1.ReadHub1Arg);
+            string stdout = await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, FWFileInfo.ReadHub1Arg);
 
             string? version = ParseVersionFromOutput(stdout);
 
@@ -77,7 +77,7 @@ namespace FirmwareUpdateCore.Model.Chips
                 return false;
             }
 
-            await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo1.UpdateArg);
+            await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo.UpdateArg);
 
             // "Return code" is written to the log file; wait against the overall update budget.
             string? returnCode = await WaitForReturnCodeAsync(UpdateTimeout);

@@ -19,7 +19,7 @@ namespace FirmwareUpdateCore.Model.Chips
         public override bool IsFirmwareVersionCheck { get => true; }
         public override bool IsFirmwareUpdateRequired { get => true; }
 
-        private string ResultPath => Path.Combine(ToolFolder, $"{FWFileInfo1.ResultFileName}");
+        private string ResultPath => Path.Combine(ToolFolder, FWFileInfo.ResultFileName);
         protected override string DriverInfName => "vl810filter.inf";
         protected override string DriverSysName => "vl810filter.sys";
 
@@ -35,7 +35,7 @@ namespace FirmwareUpdateCore.Model.Chips
                 return;
             }
 
-            string? version = await ReadHubVersionAsync(FWFileInfo1.ReadHub1Arg);
+            string? version = await ReadHubVersionAsync(FWFileInfo.ReadHub1Arg);
             if (version == null)
             {
                 ProcessHelper.Log($"{ChipName}: failed to read Hub1 version.");
@@ -98,7 +98,7 @@ namespace FirmwareUpdateCore.Model.Chips
             }
 
             // Every old file must be deleted first; any failure aborts before the tool starts.
-            foreach (string name in new[] { FWFileInfo1.ResultFileName, DebugLogName, DebugUiLogName })
+            foreach (string name in new[] { FWFileInfo.ResultFileName, DebugLogName, DebugUiLogName })
             {
                 if (!await ProcessHelper.SafeDeleteAsync(Path.Combine(ToolFolder, name)))
                 {
@@ -107,7 +107,7 @@ namespace FirmwareUpdateCore.Model.Chips
                 }
             }
 
-            await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo1.UpdateArg);
+            await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo.UpdateArg);
 
             // Runs for up to ~2 minutes; Result.txt is written when done.
             if (!await WaitForFileReadyAsync(ResultPath, UpdateTimeout, true))

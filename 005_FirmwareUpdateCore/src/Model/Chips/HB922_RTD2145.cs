@@ -18,7 +18,7 @@ namespace FirmwareUpdateCore.Model.Chips
         public override bool IsFirmwareUpdateRequired { get => true; }
 
         private string VersionFilePath => Path.Combine(ToolFolder, VersionFileName);
-        private string ResultPath => Path.Combine(ToolFolder, $"{FWFileInfo1.ResultFileName}");
+        private string ResultPath => Path.Combine(ToolFolder, FWFileInfo.ResultFileName);
 
         public override async Task ReadChipFWVersionAsync()
         {
@@ -32,7 +32,7 @@ namespace FirmwareUpdateCore.Model.Chips
 
             // Removes the old version file so a failed read cannot report the previous value.
             bool cleared = await ProcessHelper.SafeDeleteAsync(VersionFilePath);
-            await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, FWFileInfo1.ReadHub1Arg);
+            await ProcessHelper.ExecuteProcessAndWaitAsync(ToolPath, FWFileInfo.ReadHub1Arg);
 
             string content = cleared ? SafeReadAllText(VersionFilePath) : string.Empty;
             string? version = ParseVersionFromFile(content);
@@ -78,7 +78,7 @@ namespace FirmwareUpdateCore.Model.Chips
 
             // Not awaited here; the loop below polls it so progress can update while the tool
             // runs.
-            Task<int?> runTask = ProcessHelper.ExecuteAndGetExitCodeAsync(ToolPath, FWFileInfo1.UpdateArg);
+            Task<int?> runTask = ProcessHelper.ExecuteAndGetExitCodeAsync(ToolPath, FWFileInfo.UpdateArg);
 
             DateTime startTime = DateTime.UtcNow;
             ProcessHelper.Log($"{ChipName}: update started (expect ~4 min, timeout {UpdateTimeout.TotalMinutes} min).");
@@ -109,7 +109,7 @@ namespace FirmwareUpdateCore.Model.Chips
             ProcessHelper.Log($"{ChipName}: update finished in {duration.TotalSeconds:F0}s, " +
                 $"exit code = {(exitCode.HasValue ? exitCode.Value.ToString() : "null")}, " +
                 $"IspResult = {(ispResult.HasValue ? "0x" + ispResult.Value.ToString("X") : "n/a")}, " +
-                $"{FWFileInfo1.ResultFileName} = {(string.IsNullOrWhiteSpace(resultContent) ? "(empty or not found)" : FlattenForLog(resultContent))}");
+                $"{FWFileInfo.ResultFileName} = {(string.IsNullOrWhiteSpace(resultContent) ? "(empty or not found)" : FlattenForLog(resultContent))}");
 
             // Needs exit code 0. A missing IspResult still counts as success, while a null exit
             // code fails.

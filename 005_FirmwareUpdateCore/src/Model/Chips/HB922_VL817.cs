@@ -29,7 +29,7 @@ public class HB922_VL817 : BaseChip
     /// Every tool run writes to this same path, so it is deleted before each run to keep a stale
     /// result from being read.
     /// </summary>
-    private string ResultPath => Path.Combine(ToolFolder, FWFileInfo1.ResultFileName);
+    private string ResultPath => Path.Combine(ToolFolder, FWFileInfo.ResultFileName);
 
     protected override string DriverInfName => "vl810filter.inf";
     protected override string DriverSysName => "vl810filter.sys";
@@ -49,14 +49,14 @@ public class HB922_VL817 : BaseChip
 
         // Hub1 and Hub2 are read one after the other, because both runs write the same result
         // file.
-        var hub1 = await ReadHubVersionAsync(FWFileInfo1.ReadHub1Arg);
+        var hub1 = await ReadHubVersionAsync(FWFileInfo.ReadHub1Arg);
         if (hub1 == null)
         {
             ProcessHelper.Log($"{ChipName}: failed to read Hub1 version.");
             return;
         }
 
-        var hub2 = await ReadHubVersionAsync(FWFileInfo1.ReadHub2Arg);
+        var hub2 = await ReadHubVersionAsync(FWFileInfo.ReadHub2Arg);
         if (hub2 == null)
         {
             ProcessHelper.Log($"{ChipName}: failed to read Hub2 version.");
@@ -161,7 +161,7 @@ public class HB922_VL817 : BaseChip
         }
 
         // Delete the fail logs created bythe last time, or the result would be false positive
-        foreach (var name in new[] { FWFileInfo1.ResultFileName, DebugLogName, DebugUiLogName })
+        foreach (var name in new[] { FWFileInfo.ResultFileName, DebugLogName, DebugUiLogName })
         {
             var filePath = Path.Combine(ToolFolder, name);
             // If an old file cannot be deleted, the update is abandoned, because a leftover result
@@ -174,7 +174,7 @@ public class HB922_VL817 : BaseChip
         }
 
         // Asynchronous startup; the result file is polled instead of waiting for the tool.
-        await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo1.UpdateArg);
+        await ProcessHelper.StartProcessAsync(ToolPath, FWFileInfo.UpdateArg);
 
         // This loop also drives the progress bar, since the tool gives no progress of its own.
         if (!await WaitForFileReadyAsync(ResultPath, UpdateTimeout, reportProgress: true))

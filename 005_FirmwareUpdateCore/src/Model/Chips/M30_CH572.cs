@@ -37,7 +37,7 @@ public class M30_CH572 : BaseChip
 
     public override bool IsFirmwareUpdateRequired => true;
 
-    private string FirmwarePath => Path.Combine(ToolFolder, FWFileInfo1.BinfileName);
+    private string FirmwarePath => Path.Combine(ToolFolder, FWFileInfo.BinfileName);
 
     protected override string DriverInfName => "CH375WDM.INF";
     protected override string DriverSysName => "CH375W64.SYS";

@@ -69,7 +69,7 @@ namespace FirmwareUpdateCore.Model.Devices
                 // chip with no entry aborts construction.
                 var info = FWFileInfos.FirstOrDefault(x => x.Name == chip.ChipName)
                     ?? throw new InvalidDataException($"FWFileInfo for chip {chip.ChipName} not found in device {DeviceName}.");
-                chip.FWFileInfo1 = info;
+                chip.FWFileInfo = info;
             }
         }
 
