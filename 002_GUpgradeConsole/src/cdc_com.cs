@@ -232,7 +232,7 @@ namespace G_Upgrade_Console
         public bool enter_protection_update(ref byte[] raw_key)
         {
             int ts_key;
-            byte[] data = new byte[] { (byte)'Z', 0xA5, (byte)'U', 0xAA, (byte)'U', (byte)'P', (byte)'D', (byte)'T' };
+            byte[] data = new byte[] { (byte)'Z', (byte)0xA5, (byte)'U', (byte)0xAA, (byte)'U', (byte)'P', (byte)'D', (byte)'T' };
 
             if (DataSend(data) == false)
             {
